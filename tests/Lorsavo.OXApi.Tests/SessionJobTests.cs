@@ -31,7 +31,7 @@ namespace Lorsavo.OXApi.Tests
         public void SensorIdentity()
         {
             var info = Ox.GetSensorInfo();
-            Assert.Equal("OX-Standin-100", info.Type);
+            Assert.Equal("LLS-Standin-100", info.Type);
             Assert.Equal("SN-0001", info.SerialNumber);
             Assert.Equal("Lorsavo", info.VendorName);
             Assert.Equal("A1", info.AggregateVersion);
@@ -357,6 +357,35 @@ namespace Lorsavo.OXApi.Tests
         public void LongSession()
         {
             Ox.EnableLongSession();
+        }
+
+        [Fact]
+        public void UdpStreaming()
+        {
+            Ox.ConfigureProcessInterfaces(false, false, true, "127.0.0.1", StreamingPort, 0);
+            Ox.ConfigureUdpStreams(new[] { 0, 3 });
+            var stream = Ox.CreateStream();
+            stream.ReceiveBufferSize = 1 << 16;
+            Assert.True(stream.ReceiveBufferSize >= 1 << 16);
+            stream.Start();
+            Ox.Trigger(30);
+
+            Assert.True(WaitFor(() => stream.ProfileAvailable && stream.MeasurementAvailable));
+            var profile = stream.ReadProfile();
+            Assert.Equal(1u, profile.BlockId);
+            Assert.Equal(12u, profile.Length);
+            Assert.Equal(new[] { -550, -450, -350 }, profile.X.Take(3));
+            Assert.Equal(new[] { 2000, 2025, 2050 }, profile.Z.Take(3));
+            Assert.Equal(new[] { 10, 40, 80 }, profile.I.Take(3));
+            var measurement = stream.ReadMeasurement();
+            Assert.Equal(1u, measurement.BlockId);
+            Assert.Equal(new[] { 12.5f, -3.25f, float.NaN, float.PositiveInfinity }, measurement.Values.Take(4));
+            Assert.True(measurement.Alarm && measurement.Out1 && !measurement.Out2);
+            Assert.Equal(250.5f, measurement.MeasurementRate);
+            Assert.Equal(321u, measurement.Encoder);
+
+            stream.Stop();
+            stream.Close();
         }
 
         [Fact]
