@@ -53,13 +53,13 @@ namespace SensorStandIn
         private void SendBlock(UdpClient client, IPEndPoint destination, SensorState state)
         {
             var blockId = (uint)Interlocked.Increment(ref _blockId);
+            var measurement = state.Get("MeasurementValues");
             foreach (var id in state.Get("UDPStreamData")["enabledDataIDs"].Values<int>().Where(i => i >= 0 && i <= 3))
             {
                 var datagram = new MemoryStream();
                 var writer = new BinaryWriter(datagram);
                 writer.Write(blockId);
                 writer.Write((uint)Interlocked.Increment(ref _packetId));
-                var measurement = state.Get("MeasurementValues");
                 if (id == 0)
                 {
                     WriteMeasurement(writer, measurement);
