@@ -14,8 +14,9 @@ namespace Lorsavo.OXApi.Tests
     {
         protected SensorTest(string stateFile = null)
         {
-            Address = "127.0.0.1:" + FreePort();
-            Sensor = new Sensor(int.Parse(Address.Split(':')[1]), stateFile);
+            var port = FreePort();
+            Address = "127.0.0.1:" + port;
+            Sensor = new Sensor(port, stateFile);
             Sensor.Start();
             StreamingPort = FreePort();
             Ox = Connect(StreamingPort);
