@@ -12,8 +12,10 @@ namespace Lorsavo.OXApi
         {
             using (HttpClient httpClient = CreateHttpClient())
             {
-                var httpContentWebInterface = CreateWebInterfaceContent(ip, file.FullName);
-                SendHttp(ip, "sos/index.htm", httpContentWebInterface, httpClient);
+                using (var httpContentWebInterface = CreateWebInterfaceContent(ip, file.FullName))
+                {
+                    SendHttp(ip, "sos/index.htm", httpContentWebInterface, httpClient);
+                }
             }
         }
 
@@ -24,9 +26,11 @@ namespace Lorsavo.OXApi
                 var httpContentParamLayout = CreateIgnoreParamLayoutContent(ip, ignoreParameterLayoutVersion);
                 SendHttp(ip, "index.htm", httpContentParamLayout, httpClient);
 
-                var httpContentFirmware = CreateFirmwareUpdateContent(ip, file.FullName);
-                var firmwareUpdateResponse = SendHttp(ip, "CheckUploadResult.cgi", httpContentFirmware, httpClient);
-                CheckFirmwareUpdateResponse(firmwareUpdateResponse);
+                using (var httpContentFirmware = CreateFirmwareUpdateContent(ip, file.FullName))
+                {
+                    var firmwareUpdateResponse = SendHttp(ip, "CheckUploadResult.cgi", httpContentFirmware, httpClient);
+                    CheckFirmwareUpdateResponse(firmwareUpdateResponse);
+                }
 
                 StartApplication(ip, httpClient);
             }

@@ -73,8 +73,10 @@ namespace Lorsavo.OXApi.Types
         /// <param name="fileName">The file name</param>
         public void Save(string fileName)
         {
-            var bitmap = CopyDataToBitmap(Pixels, RoiWidth, RoiHeight);
-            bitmap.Save(fileName);
+            using (var bitmap = CopyDataToBitmap(Pixels, RoiWidth, RoiHeight))
+            {
+                bitmap.Save(fileName);
+            }
         }
 
         /// <summary>
@@ -125,16 +127,18 @@ namespace Lorsavo.OXApi.Types
         /// </summary>
         private ColorPalette GetGrayScalePalette()
         {
-            var bmp = new Bitmap(1, 1, PixelFormat.Format8bppIndexed);
-            var pal = bmp.Palette;
-            var entries = pal.Entries;
-
-            for (var i = 0; i < 256; i++)
+            using (var bmp = new Bitmap(1, 1, PixelFormat.Format8bppIndexed))
             {
-                entries[i] = Color.FromArgb(i, i, i);
-            }
+                var pal = bmp.Palette;
+                var entries = pal.Entries;
 
-            return pal;
+                for (var i = 0; i < 256; i++)
+                {
+                    entries[i] = Color.FromArgb(i, i, i);
+                }
+
+                return pal;
+            }
         }
     }
 

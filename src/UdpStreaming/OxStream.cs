@@ -202,6 +202,11 @@ namespace Lorsavo.OXApi.UdpStreaming
 
         public void Dispose()
         {
+            if (_abort)
+            {
+                return;
+            }
+
             _tokenSource.Cancel();
 
             _protocol.PacketReceived -= ProtocolPacketReceived;
@@ -281,9 +286,9 @@ namespace Lorsavo.OXApi.UdpStreaming
 
         private void ReceiveTask()
         {
-            try
+            while (!_abort)
             {
-                while (!_abort)
+                try
                 {
                     if (_running)
                     {
@@ -300,10 +305,10 @@ namespace Lorsavo.OXApi.UdpStreaming
                         Thread.Sleep(10);
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                _errorQueue.Enqueue(new PacketError(0, PackerErrorType.UnknownError, "Exception in streaming task: " + ex.Message));
+                catch (Exception ex)
+                {
+                    _errorQueue.Enqueue(new PacketError(0, PackerErrorType.UnknownError, "Exception in streaming task: " + ex.Message));
+                }
             }
         }
     }

@@ -55,6 +55,8 @@ namespace Lorsavo.OXApi.WebSockets
         {
             lock (this)
             {
+                // A reply that came after its request timed out is no answer to this one.
+                _responseReceived.Reset();
                 _webSocket.Send(request);
                 if (_responseReceived.WaitOne(timeout))
                 {

@@ -4,6 +4,9 @@ using System.Linq;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using Lorsavo.OXApi.WebSockets.Messages;
+using Newtonsoft.Json;
 
 namespace Lorsavo.OXApi.WebSockets
 {
@@ -13,6 +16,8 @@ namespace Lorsavo.OXApi.WebSockets
         private readonly string _uri = "ws://192.168.0.250/websocket";
         readonly AutoResetEvent _responseReceived = new AutoResetEvent(false);
         string _reponse = string.Empty;
+        private readonly ArraySegment<byte> _receiveSegment = new ArraySegment<byte>(new byte[65536]);
+        private Task<WebSocketReceiveResult> _receiveTask;
 
         public LorsavoWebsocketApiNetWebsocket()
         {
@@ -28,6 +33,8 @@ namespace Lorsavo.OXApi.WebSockets
         {
             Uri uri = new Uri(_uri);
 
+            _webSocket?.Dispose();
+            _receiveTask = null;
             _webSocket = new ClientWebSocket();
             _webSocket.Options.AddSubProtocol("BWS");
             _webSocket.ConnectAsync(uri, CancellationToken.None).Wait();
@@ -39,11 +46,19 @@ namespace Lorsavo.OXApi.WebSockets
             {
                 _webSocket.CloseAsync(WebSocketCloseStatus.Empty, "", CancellationToken.None).Wait(1000);
             }
+
+            _webSocket.Dispose();
         }
 
         public string Request(string request, int timeout = 1000)
         {
-            var reqBytes = new ArraySegment<byte>(Encoding.ASCII.GetBytes(request));
+            var reqBytes = new ArraySegment<byte>(Encoding.UTF8.GetBytes(request));
+
+            // A reply that came after its request timed out is no answer to this one.
+            while (_receiveTask != null && _receiveTask.IsCompleted)
+            {
+                ReceivePart(new List<byte>(), 0);
+            }
 
             var sendTask = _webSocket.SendAsync(reqBytes, WebSocketMessageType.Text, true, CancellationToken.None);
             List<byte> received = new List<byte>();
@@ -51,23 +66,32 @@ namespace Lorsavo.OXApi.WebSockets
             do
             {
                 messageFinished = ReceivePart(received, timeout);
+
+                // All UPDATE messages are silently dropped
+                if (messageFinished && JsonConvert.DeserializeObject<MessageType>(Encoding.UTF8.GetString(received.ToArray())).Type == "UPDATE")
+                {
+                    received.Clear();
+                    messageFinished = false;
+                }
             } while (!messageFinished);
 
-            return Encoding.ASCII.GetString(received.ToArray());
+            return Encoding.UTF8.GetString(received.ToArray());
         }
 
         private bool ReceivePart(List<byte> target, int timeout)
         {
-            byte[] buf = new byte[65536];
-            ArraySegment<byte> bufSeg = new ArraySegment<byte>(buf);
-            var receiveTask = _webSocket.ReceiveAsync(bufSeg, CancellationToken.None);
+            ArraySegment<byte> bufSeg = _receiveSegment;
+            var receiveTask = _receiveTask ?? _webSocket.ReceiveAsync(bufSeg, CancellationToken.None);
+            _receiveTask = null;
             if (receiveTask.Wait(timeout)) 
             {
                 target.AddRange(bufSeg.Take(receiveTask.Result.Count));
                 return receiveTask.Result.EndOfMessage;
             }
 
-            return true;
+            // The receive stays pending for the next request, as the socket takes one at a time.
+            _receiveTask = receiveTask;
+            throw new TimeoutException($"No response received within {timeout} ms");
         }
     }
 }

@@ -45,7 +45,10 @@ namespace Lorsavo.OXApi.WebSockets
                 Request(msg, 0); // due to #91780 we will not get any response here, so retry with timeout-exception would always fail.
             }
             catch (TimeoutException) {}
-            _api.Close();
+            finally
+            {
+                _api.Close();
+            }
         }
 
         public object GetResource(string resourceName, Object data = null)

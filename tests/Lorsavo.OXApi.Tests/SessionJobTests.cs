@@ -8,6 +8,7 @@ namespace Lorsavo.OXApi.Tests
     using System.Drawing;
     using System.IO;
     using System.Linq;
+    using System.Threading;
     using Lorsavo.OXApi.Types;
     using Xunit;
 
@@ -20,7 +21,17 @@ namespace Lorsavo.OXApi.Tests
             ox.TimeoutMs = 300;
             Assert.Equal(300, ox.TimeoutMs);
             ox.Connect();
-            ox.Login();
+
+            // A reply that comes after its request timed out is not the answer to the next one.
+            for (var i = 0; i < 3; i++)
+            {
+                ox.TimeoutMs = 0;
+                Assert.Throws<TimeoutException>(() => { while (ox.GetSensorInfo() != null) { } });
+                Thread.Sleep(300);
+                ox.TimeoutMs = 300;
+                ox.Login();
+            }
+
             ox.Disconnect();
 
             // The role is freed by the disconnect, so another connection can take it.
@@ -386,6 +397,7 @@ namespace Lorsavo.OXApi.Tests
 
             stream.Stop();
             stream.Close();
+            stream.Dispose();
         }
 
         [Fact]

@@ -54,10 +54,10 @@ namespace Lorsavo.OXApi.UdpStreaming.Transport
         public async Task<UdpReceiveResult> ReceiveAsync() { return await _udpClient.ReceiveAsync(); }
 
         /// <summary>
-        /// UdpClient.Receive writes the sender's address into the ref endpoint, so after the first
-        /// datagram this field holds the last sender rather than the local bind address.
+        /// UdpClient.Receive writes the sender's address into the ref endpoint, so it gets its own
+        /// endpoint and the local bind address stays for the next Open.
         /// </summary>
-        public byte[] Receive() { return _udpClient.Receive(ref _localeEndPoint); }
+        public byte[] Receive() { var sender = new IPEndPoint(IPAddress.Any, 0); return _udpClient.Receive(ref sender); }
 
         public void Close()
         {

@@ -60,7 +60,7 @@ namespace Lorsavo.OXApi.WebSockets.Messages
 
             return new PasswordMessage
             {
-                MessageType = "DISCONNECT",
+                MessageType = "PASSWORD",
                 MessageId = _messageId++,
                 SessionId = SessionId,
                 Role = role,
