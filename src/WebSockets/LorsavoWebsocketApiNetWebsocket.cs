@@ -55,7 +55,7 @@ namespace Lorsavo.OXApi.WebSockets
             var reqBytes = new ArraySegment<byte>(Encoding.UTF8.GetBytes(request));
 
             // A reply that came after its request timed out is no answer to this one.
-            while (_receiveTask != null && _receiveTask.IsCompleted)
+            if (_receiveTask != null && _receiveTask.IsCompleted)
             {
                 ReceivePart(new List<byte>(), 0);
             }
