@@ -912,8 +912,8 @@ namespace Lorsavo.OXApi
         {
             var response = _protocol.GetResource(ResourceNames.StartupSetup) as JToken;
             ThrowIfResponseIsNull(response);
-            ThrowIfPropertyNotExisting(response, ResourceNames.SetupNumer);
-            return response[ResourceNames.SetupNumer].Value<int>();
+            ThrowIfPropertyNotExisting(response, ResourceNames.SetupNumber);
+            return response[ResourceNames.SetupNumber].Value<int>();
         }
 
         /// /// Configures the parameter set which is used at startup.

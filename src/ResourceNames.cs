@@ -163,7 +163,7 @@ namespace Lorsavo.OXApi
         public static string Timeserver = "Timeserver";
         public static string UseNTP = "useNTP";
         public static string NtpServers = "ntpServers";
-        public static string SetupNumer = "numSetup";
+        public static string SetupNumber = "numSetup";
         public static string LaserPowerMeta = "LaserPowerMeta";
         public static string LaserPowerFactorPrec = "FactorPrec";
         public static string LaserPowerFactorUnit = "FactorUnit";

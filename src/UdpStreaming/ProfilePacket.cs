@@ -177,10 +177,10 @@ namespace Lorsavo.OXApi.UdpStreaming
                 streamElementSize += 2;
 
             var length = BitConverter.ToUInt32(bytes, 20);
-            var oldLenth = BitConverter.ToUInt32(bytes, 15);
+            var oldLength = BitConverter.ToUInt32(bytes, 15);
 
             var lenBin = (long)length * streamElementSize;
-            var oldLenBin = (long)oldLenth * streamElementSize;
+            var oldLenBin = (long)oldLength * streamElementSize;
 
             if (bytes.Length == (24 + lenBin))
             {

@@ -15,7 +15,7 @@ namespace Lorsavo.OXApi.WebSockets
         private ClientWebSocket _webSocket;
         private readonly string _uri = "ws://192.168.0.250/websocket";
         readonly AutoResetEvent _responseReceived = new AutoResetEvent(false);
-        string _reponse = string.Empty;
+        string _response = string.Empty;
         private readonly ArraySegment<byte> _receiveSegment = new ArraySegment<byte>(new byte[65536]);
         private Task<WebSocketReceiveResult> _receiveTask;
 

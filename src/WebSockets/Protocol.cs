@@ -200,18 +200,18 @@ namespace Lorsavo.OXApi.WebSockets
         {
             public static T RetryOnException<T>(int times, Func<T> operation)
             {
-                int attemts = 0;
+                int attempts = 0;
 
                 while(true)
                 {
                     try
                     {
-                        attemts++;
+                        attempts++;
                         return operation(); // Execute
                     }
                     catch (Exception)
                     {
-                        if (times == 0 || attemts == times)
+                        if (times == 0 || attempts == times)
                         {
                             throw; // Rethrow
                         }

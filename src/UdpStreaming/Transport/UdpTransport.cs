@@ -19,7 +19,7 @@ namespace Lorsavo.OXApi.UdpStreaming.Transport
         {
             this.Ip = ip;
             this.Port = port;
-            _localeEndPoint = new IPEndPoint(IPAddress.Any, this.Port);
+            _localEndPoint = new IPEndPoint(IPAddress.Any, this.Port);
         }
 
         public string Ip { get; }
@@ -44,7 +44,7 @@ namespace Lorsavo.OXApi.UdpStreaming.Transport
             // per Open/Close cycle.
             if (_udpClient == null)
             {
-                _udpClient = new UdpClient(_localeEndPoint);
+                _udpClient = new UdpClient(_localEndPoint);
 
                 // Defines how long (ms) blocking on "Receive" function can take until returning
                 _udpClient.Client.ReceiveTimeout = 1000;
@@ -67,6 +67,6 @@ namespace Lorsavo.OXApi.UdpStreaming.Transport
 
         private UdpClient _udpClient;
 
-        private IPEndPoint _localeEndPoint;
+        private IPEndPoint _localEndPoint;
     }
 }
