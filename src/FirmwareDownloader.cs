@@ -75,55 +75,55 @@ namespace Lorsavo.OXApi
         private static HttpContent CreateIgnoreParamLayoutContent(string ip, bool ignoreParamLayoutVersion)
         {
             var ignoreParamLayoutContent = new StringContent(ignoreParamLayoutVersion.ToString().ToLower());
-            var assem = CreateFormDataContent(ip);
-            assem.Add(ignoreParamLayoutContent);
+            var formData = CreateFormDataContent(ip);
+            formData.Add(ignoreParamLayoutContent);
             ignoreParamLayoutContent.Headers.ContentDisposition.Name = "\"SetIgnoreParamLayoutVersion\"";
             ignoreParamLayoutContent.Headers.ContentType = null;
-            return assem;
+            return formData;
         }
 
         private static HttpContent CreateFirmwareUpdateContent(string ip, string filePath)
         {
             HttpContent httpContentFirmware = new StreamContent(new FileStream(filePath, FileMode.Open));
-            var assem = CreateFormDataContent(ip);
-            assem.Add(httpContentFirmware);
+            var formData = CreateFormDataContent(ip);
+            formData.Add(httpContentFirmware);
             httpContentFirmware.Headers.ContentDisposition.Name = @"""FirmwareUpdatePackage""";
             httpContentFirmware.Headers.ContentDisposition.FileName = @"""" + Path.GetFileName(filePath).Truncate(50) + @"""";      
             httpContentFirmware.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");           
-            return assem;
+            return formData;
         }
 
         private static HttpContent CreateWebInterfaceContent(string ip, string filePath)
         {
             HttpContent httpContentWebInterface = new StreamContent(new FileStream(filePath, FileMode.Open));
-            var assem = CreateFormDataContent(ip);
-            assem.Add(httpContentWebInterface);
+            var formData = CreateFormDataContent(ip);
+            formData.Add(httpContentWebInterface);
             httpContentWebInterface.Headers.ContentDisposition.Name = @"""frontendFile""";
             httpContentWebInterface.Headers.ContentDisposition.FileName = @"""" + Path.GetFileName(filePath).Truncate(50) + @"""";
             httpContentWebInterface.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
-            return assem;
+            return formData;
         }
 
         private static MultipartFormDataContent CreateFormDataContent(string ip)
         {
-            var assem = new MultipartFormDataContent();
-            assem.Headers.TryAddWithoutValidation("Origin", "http://" + ip + "/");
-            foreach (var value in assem.Headers.ContentType.Parameters)
+            var formData = new MultipartFormDataContent();
+            formData.Headers.TryAddWithoutValidation("Origin", "http://" + ip + "/");
+            foreach (var value in formData.Headers.ContentType.Parameters)
             {
                 if (value.Name == "boundary")
                     value.Value = value.Value.Replace("\"", string.Empty);
             }
-            return assem;
+            return formData;
         }
 
         private static string SendHttp(string ip, string destination, HttpContent httpContent, HttpClient client)
         {
-            var assem = client.PostAsync("http://" + ip + "/" + destination, httpContent).Result;
-            if (!assem.IsSuccessStatusCode)
+            var response = client.PostAsync("http://" + ip + "/" + destination, httpContent).Result;
+            if (!response.IsSuccessStatusCode)
             {
-                throw new Exception($"{assem.StatusCode}");
+                throw new Exception($"{response.StatusCode}");
             }
-            return assem.Content.ReadAsStringAsync().Result;
+            return response.Content.ReadAsStringAsync().Result;
         }
 
         private static string Truncate(this string s, int length)
