@@ -42,7 +42,7 @@ namespace Lorsavo.OXApi.UdpStreaming
 
             _protocol = new UdpStreamingProtocol();
             _protocol.PacketReceived += ProtocolPacketReceived;
-            _protocol.PacketError += _protocol_PacketError;
+            _protocol.PacketError += ProtocolPacketError;
 
             _receiveTask = Task.Factory.StartNew(ReceiveTask, TaskCreationOptions.LongRunning);
         }
@@ -210,7 +210,7 @@ namespace Lorsavo.OXApi.UdpStreaming
             _tokenSource.Cancel();
 
             _protocol.PacketReceived -= ProtocolPacketReceived;
-            _protocol.PacketError -= _protocol_PacketError;
+            _protocol.PacketError -= ProtocolPacketError;
             _abort = true;
             _running = false;
 
@@ -223,7 +223,7 @@ namespace Lorsavo.OXApi.UdpStreaming
         }
 
 
-        void _protocol_PacketError(object sender, PacketErrorEventArgs e)
+        void ProtocolPacketError(object sender, PacketErrorEventArgs e)
         {
             _errorQueue.Enqueue(e.Error);
         }
