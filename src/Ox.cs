@@ -199,8 +199,8 @@ namespace Lorsavo.OXApi
             var processInterfaces = new List<ProcessInterface>();
             foreach (var process in rtEthProtocols)
             {
-                processInterfaces.Add(new ProcessInterface(process["id"].Value<int>(),
-                    process["name"].Value<string>()));
+                processInterfaces.Add(new ProcessInterface(process[ResourceNames.Id].Value<int>(),
+                    process[ResourceNames.Name].Value<string>()));
             }
             return new ProcessInterfacesInfo(processInterfaces.ToArray());
         }
@@ -703,7 +703,7 @@ namespace Lorsavo.OXApi
                 ThrowIfPropertyNotExisting(mode, ResourceNames.Name);
                 var id = mode[ResourceNames.Id].Value<int>();
                 var name = mode[ResourceNames.Name].Value<string>();
-                var options = mode["options"].Values<int>();
+                var options = mode[ResourceNames.TriggerOptions].Values<int>();
 
                 triggerModesList.Add(new TriggerMode(id, name, options.ToArray()));
             }
@@ -1025,7 +1025,7 @@ namespace Lorsavo.OXApi
             var qualityMap = new Dictionary<int, string>();
             foreach (var qualityValue in qualityValues)
             {
-                qualityMap.Add(qualityValue["id"].Value<int>(), qualityValue["name"].Value<string>());
+                qualityMap.Add(qualityValue[ResourceNames.Id].Value<int>(), qualityValue[ResourceNames.Name].Value<string>());
             }
 
             return new MeasurementInfo(
@@ -1120,14 +1120,13 @@ namespace Lorsavo.OXApi
             var brightness = response[ResourceNames.Brightness].Values<int>().ToArray();
             var xValues = new int[length];
             var zValues = new int[length];
-            var intensity = brightness.ToArray();
             for (var i = 0; i < length; i++)
             {
                 xValues[i] = points[i * 2];
                 zValues[i] = points[i * 2 + 1];
             }
 
-            return new IntensityProfile(qualityId, timestamp, precision, xStart, length, xValues, zValues, intensity);
+            return new IntensityProfile(qualityId, timestamp, precision, xStart, length, xValues, zValues, brightness);
         }
         #endregion
 
