@@ -42,10 +42,10 @@ namespace Lorsavo.OXApi.UdpStreaming
             var package = new ProfilePacket
             {
                 BlockId = blockId,
-                ConfigModeActive = bytes[1] == 0 ? false : true,
-                TimeSyncedByNtp = bytes[2] == 0 ? false : true,
-                ValuesValid = bytes[3] == 0 ? false : true,
-                Alarm = bytes[4] == 0 ? false : true,
+                ConfigModeActive = bytes[1] != 0,
+                TimeSyncedByNtp = bytes[2] != 0,
+                ValuesValid = bytes[3] != 0,
+                Alarm = bytes[4] != 0,
                 Quality = bytes[5],
                 MeasurementRateHz = BitConverter.ToSingle(bytes, 6),
                 TimestampS = BitConverter.ToUInt32(bytes, 10),
