@@ -85,10 +85,6 @@ namespace Lorsavo.OXApi.Types
         private Bitmap CopyDataToBitmap(byte[] data, int width, int height)
         {
             //Here create the Bitmap to the know height, width and format
-            var ptr = Marshal.AllocHGlobal(data.Length);
-            Marshal.Copy(data, 0, ptr, data.Length);
-            Marshal.FreeHGlobal(ptr);
-
             var bmp = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
             var bmpData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height),
                 ImageLockMode.WriteOnly, bmp.PixelFormat);
