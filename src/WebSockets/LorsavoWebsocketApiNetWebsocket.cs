@@ -80,12 +80,11 @@ namespace Lorsavo.OXApi.WebSockets
 
         private bool ReceivePart(List<byte> target, int timeout)
         {
-            ArraySegment<byte> bufSeg = _receiveSegment;
-            var receiveTask = _receiveTask ?? _webSocket.ReceiveAsync(bufSeg, CancellationToken.None);
+            var receiveTask = _receiveTask ?? _webSocket.ReceiveAsync(_receiveSegment, CancellationToken.None);
             _receiveTask = null;
             if (receiveTask.Wait(timeout)) 
             {
-                target.AddRange(bufSeg.Take(receiveTask.Result.Count));
+                target.AddRange(_receiveSegment.Take(receiveTask.Result.Count));
                 return receiveTask.Result.EndOfMessage;
             }
 
