@@ -23,13 +23,13 @@ namespace Lorsavo.OXApi
         private OxStream _stream;
 
         
-        /// /// Initializes a new instance of the <see cref="Ox"/> class.
+        /// Initializes a new instance of the <see cref="Ox"/> class.
         internal Ox(Protocol protocol)
         {
             _protocol = protocol;
         }
 
-        /// /// Update firmware with bin file.
+        /// Update firmware with bin file.
         public static void UpdateFirmware(string ipAddress, string fupFilePath, bool ignoreParameterLayout)
         {
             var fupFile = new FileInfo(fupFilePath);
@@ -59,7 +59,7 @@ namespace Lorsavo.OXApi
             }
         }
 
-        /// /// Update web interface with zip file.
+        /// Update web interface with zip file.
         public static void UpdateWebInterface(string ipAddress, string filePath)
         {
             var zipFile = new FileInfo(filePath);
@@ -84,14 +84,14 @@ namespace Lorsavo.OXApi
         }
 
         
-        /// /// Creates an instance of the Ox class
+        /// Creates an instance of the Ox class
         public static Ox Create(string ipAddress, int streamingPort = 1234)
         {
             return new Ox(new Protocol(new LorsavoWebsocketApi("ws://" + ipAddress + "/websocket"))) { _transport = new UdpTransport(ipAddress, streamingPort) };
         }
 
         
-        /// /// Timeout in milliseconds for requests to the Ox. May be set depending on your needs. Default value is 2 seconds
+        /// Timeout in milliseconds for requests to the Ox. May be set depending on your needs. Default value is 2 seconds
         public int TimeoutMs
         {
             get { return _protocol.Timeout; }
@@ -108,7 +108,7 @@ namespace Lorsavo.OXApi
         }
 
               
-        /// /// Opens the connection to the Ox
+        /// Opens the connection to the Ox
         public void Connect()
         {
             _protocol.Connect();
@@ -120,28 +120,28 @@ namespace Lorsavo.OXApi
         }
 
         
-        /// /// Switches the Ox into bootloader state. The websocket connection will be closed. After the device reboots a new connection must be established.
+        /// Switches the Ox into bootloader state. The websocket connection will be closed. After the device reboots a new connection must be established.
         public void SwitchToBootloader()
         {
             _protocol.SetResource(ResourceNames.FirmwareUpdate, null);
         }
 
         #region Network Settings
-        /// /// Configure network settings
+        /// Configure network settings
         public void ConfigureNetwork(bool useDHCP, string staticIP, string subnetMask, string gateway)
         {
             _protocol.SetResource(ResourceNames.Network, new { useDHCP, staticIP, subnetMask, gateway });
         }
 
         
-        /// /// Configure network settings
+        /// Configure network settings
         public void ConfigureNetwork(NetworkConfiguration configuration)
         {
             ConfigureNetwork(configuration.DhcpActive, configuration.IpAddress, configuration.SubnetMask, configuration.Gateway);
         }
 
         
-        /// /// Get network configuration
+        /// Get network configuration
         public NetworkConfiguration GetNetworkConfiguration()
         {
             var response = _protocol.GetResource(ResourceNames.Network) as JToken;
@@ -161,7 +161,7 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Time / NTP
-        /// /// Get the number of configured time servers.
+        /// Get the number of configured time servers.
         public int GetNumberOfTimeServers()
         {
             var response = _protocol.GetResource(ResourceNames.TimeserverMeta) as JToken;
@@ -170,7 +170,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.NumServers].Value<int>();
         }
 
-        /// /// Retrieve time server configuration.
+        /// Retrieve time server configuration.
         public TimeServerInfo GetTimeServerConfiguration()
         {
             var response = _protocol.GetResource(ResourceNames.Timeserver) as JToken;
@@ -181,7 +181,7 @@ namespace Lorsavo.OXApi
                 response[ResourceNames.NtpServers].Values<string>().ToArray());
         }
 
-        /// /// Configure time servers.
+        /// Configure time servers.
         public void ConfigureTimeServer(bool useNTP, string[] timeServers)
         {
             _protocol.SetResource(ResourceNames.Timeserver, new { useNTP, timeServers });
@@ -189,7 +189,7 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Process Interfaces
-        /// /// Retrieve which real time ethernet protocols are available.
+        /// Retrieve which real time ethernet protocols are available.
         public ProcessInterfacesInfo GetProcessInterfacesInfo()
         {
             var response = _protocol.GetResource("ProcessInterfacesMeta") as JToken;
@@ -205,7 +205,7 @@ namespace Lorsavo.OXApi
             return new ProcessInterfacesInfo(processInterfaces.ToArray());
         }
 
-        /// /// Configure process interfaces.
+        /// Configure process interfaces.
         public void ConfigureProcessInterfaces(
             bool enableModbus, bool enableOpcUa, bool enableUdpStreaming, string udpDestinationIp, int udpDestinationPort, int realtimeProtocolId)
         {
@@ -220,7 +220,7 @@ namespace Lorsavo.OXApi
             });
         }
 
-        /// /// Get process interfaces configuration.
+        /// Get process interfaces configuration.
         public ProcessInterfaces GetProcessInterfaces()
         {
             var response = _protocol.GetResource(ResourceNames.ProcessInterfaces) as JToken;
@@ -242,8 +242,8 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Udp Streaming
-        /// /// Get UDP streaming information.
-        /// /// including possible data streams.
+        /// Get UDP streaming information.
+        /// including possible data streams.
         public UdpStreamInfo GetUdpStreamingInfo()
         {
             var response = _protocol.GetResource(ResourceNames.UDPMeta) as JToken;
@@ -264,7 +264,7 @@ namespace Lorsavo.OXApi
             return new UdpStreamInfo(udpStreams.ToArray());
         }
 
-        /// /// Returns the IDs of the streams that are currently active.
+        /// Returns the IDs of the streams that are currently active.
         public int[] GetActiveUdpStreams()
         {
             var response = _protocol.GetResource(ResourceNames.UDPStreamData) as JToken;
@@ -274,7 +274,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.UDPEnabledStreams].Values<int>().ToArray();
         }
 
-        /// /// Activate UDP streaming for the specified set of streams.
+        /// Activate UDP streaming for the specified set of streams.
         public void ConfigureUdpStreams(int[] streamIds)
         {
             _protocol.SetResource(ResourceNames.UDPStreamData, new { streamIDs = streamIds });
@@ -282,7 +282,7 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Role Configuration
-        /// /// Perform a login to allow access to user-only resources.
+        /// Perform a login to allow access to user-only resources.
         public void Login(string role = "admin", string password = "")
         {
             _protocol.SetResource(ResourceNames.Role, new { role, password });
@@ -290,7 +290,7 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Sensor Information
-        /// /// Retrieve sensor information.
+        /// Retrieve sensor information.
         public SensorInfo GetSensorInfo()
         {
             var response = _protocol.GetResource(ResourceNames.SensorMetaData) as JToken;
@@ -321,7 +321,7 @@ namespace Lorsavo.OXApi
 
         #region Secondary Data
 
-        /// /// Get secondary data of the scanning head.
+        /// Get secondary data of the scanning head.
         public SecondaryData GetSecondaryData()
         {
             var response = _protocol.GetResource(ResourceNames.SecondaryData) as JToken;
@@ -343,13 +343,13 @@ namespace Lorsavo.OXApi
 
         #endregion
         #region Power Factor
-        /// /// Configure laser power factor.
+        /// Configure laser power factor.
         public void ConfigureLaserPower(double factor)
         {
             _protocol.SetResource(ResourceNames.LaserPower, new { factor });
         }
         
-        /// /// Return laser power factor.
+        /// Return laser power factor.
         public double GetLaserPower()
         {
             var response = _protocol.GetResource(ResourceNames.LaserPower) as JToken;
@@ -358,7 +358,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.LaserPowerFactor].Value<double>();
         }
 
-        /// /// Get information about laser power factor.
+        /// Get information about laser power factor.
         public LaserPowerInfo GetLaserPowerInfo()
         {
             var response = _protocol.GetResource(ResourceNames.LaserPowerMeta) as JToken;
@@ -371,7 +371,7 @@ namespace Lorsavo.OXApi
                 response[ResourceNames.LaserPowerFactorUnit].Value<string>());
         }
 
-        /// /// Retrieve configurable power factors (as configured).
+        /// Retrieve configurable power factors (as configured).
         public LaserPowerLimits GetLaserPowerLimits()
         {
             var response = _protocol.GetResource(ResourceNames.LaserPowerLimits) as JToken;
@@ -388,13 +388,13 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Exposure Time
-        /// /// Configure exposure time.
+        /// Configure exposure time.
         public void ConfigureExposureTime(int exposureTime)
         {
             _protocol.SetResource(ResourceNames.ExposureTime, new { exposureTime });
         }
 
-        /// /// Retrieves current exposure time.
+        /// Retrieves current exposure time.
         public int GetExposureTime()
         {
             var response = _protocol.GetResource(ResourceNames.ExposureTime) as JToken;
@@ -439,14 +439,14 @@ namespace Lorsavo.OXApi
                 movingAverageLength
             });
         }
-        /// /// Configures the moving average filter.
+        /// Configures the moving average filter.
 
         public void ConfigureProfileFilter(ProfileFilter profileFilter)
         {
             ConfigureProfileFilter(profileFilter.Enabled, profileFilter.MovingAverageLength);
         }
 
-        /// /// Get moving average filter configuration.
+        /// Get moving average filter configuration.
         public ProfileFilter GetProfileFilter()
         {
             var response = _protocol.GetResource(ResourceNames.ProfileFilter) as JToken;
@@ -466,7 +466,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.MovingAverageEnabled].Value<bool>();
         }
 
-        /// /// Get moving average filter limits.
+        /// Get moving average filter limits.
         public ProfileFilterLimits GetProfileFilterLimits()
         {
             var response = _protocol.GetResource(ResourceNames.ProfileFilterLimits) as JToken;
@@ -481,13 +481,13 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Profile Algorithm
-        /// /// Configures profile algorithm.
+        /// Configures profile algorithm.
         public void ConfigureProfileAlgorithm(int algorithmID)
         {
             _protocol.SetResource(ResourceNames.ProfileAlgorithm, new { algorithmID });
         }
 
-        /// /// Retrieves current profile algorithm ID.
+        /// Retrieves current profile algorithm ID.
         public int GetProfileAlgorithm()
         {
             var response = _protocol.GetResource(ResourceNames.ProfileAlgorithm) as JToken;
@@ -496,7 +496,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.ProfileAlgorithmId].Value<int>();
         }
 
-        /// /// Get profile algorithm information.
+        /// Get profile algorithm information.
         public ProfileAlgorithmInfo GetProfileAlgorithms()
         {
             var response = _protocol.GetResource(ResourceNames.ProfileAlgorithmsList) as JToken;
@@ -516,7 +516,7 @@ namespace Lorsavo.OXApi
             return new ProfileAlgorithmInfo(algorithms.ToArray());
         }
 
-        /// /// Retrieves the setup limits for profile algorithms.
+        /// Retrieves the setup limits for profile algorithms.
         public ProfileAlgorithmParamsLimits GetProfileAlgorithmParamsLimits(int algorithmId)
         {
             var response = _protocol.GetResource(ResourceNames.ProfileAlgorithmParamsLimits, new {algorithmID = algorithmId}) as JToken;
@@ -549,7 +549,7 @@ namespace Lorsavo.OXApi
             return new ProfileAlgorithmParamsLimits(response[ResourceNames.ProfileAlgorithmId].Value<int>(), parametersLimit);
         }
 
-        /// /// Get profile algorithm parameters information.
+        /// Get profile algorithm parameters information.
         public ProfileAlgorithmParamsInfo GetProfileAlgorithmParamsInfo()
         {
             var response = _protocol.GetResource(ResourceNames.ProfileAlgorithmParamsMeta, new { }) as JToken;
@@ -564,7 +564,7 @@ namespace Lorsavo.OXApi
                 response["minPeakWidthUnit"].Value<string>());
         }
 
-        /// /// Configures profile algorithm parameters.
+        /// Configures profile algorithm parameters.
         public void ConfigureProfileAlgorithmParameters(int algorithmId, int minPeakHeight, int thresholdValue, int thresholdType, int minPeakWidth)
         {
             _protocol.SetResource(ResourceNames.ProfileAlgorithmParams, new
@@ -579,7 +579,7 @@ namespace Lorsavo.OXApi
             });
         }
 
-        /// /// Retrieves current profile algorithms parameters.
+        /// Retrieves current profile algorithms parameters.
         public Parameters GetProfileAlgorithmParameters(int algorithmId)
         {
             var response = _protocol.GetResource(ResourceNames.ProfileAlgorithmParams, new { algorithmID = algorithmId }) as JToken;
@@ -600,7 +600,7 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Measurement Z Axis
-        /// /// Returns axes meta data, including possible measurement axes.
+        /// Returns axes meta data, including possible measurement axes.
         public AxesInfo GetAxesInfo()
         {
             var response = _protocol.GetResource(ResourceNames.AxesMeta) as JToken;
@@ -618,7 +618,7 @@ namespace Lorsavo.OXApi
             return new AxesInfo(zAxisDefinitions);
         }
 
-        /// /// Returns the id of the currently selected measurement axis.
+        /// Returns the id of the currently selected measurement axis.
         public int GetZAxis()
         {
             var response = _protocol.GetResource(ResourceNames.Axes) as JToken;
@@ -627,7 +627,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.ZAxisDefinitionID].Value<int>();
         }
 
-        /// /// Selects the id of the currently selected measurement axis.
+        /// Selects the id of the currently selected measurement axis.
         public void ConfigureZAxis(int zAxisId)
         {
             _protocol.SetResource(ResourceNames.Axes, new { zAxisDefinitionID = zAxisId });
@@ -636,20 +636,20 @@ namespace Lorsavo.OXApi
 
         #region Trigger
 
-        /// /// Trigger for Measurement.
-        /// /// If count is 0, continuous scanning is started, else it's the time in ms or number of encoder steps.
+        /// Trigger for Measurement.
+        /// If count is 0, continuous scanning is started, else it's the time in ms or number of encoder steps.
         public void Trigger(int count)
         {
             _protocol.SetResource(ResourceNames.TriggerFire, new { count });
         }
 
-        /// /// Configure trigger settings.
+        /// Configure trigger settings.
         public void ConfigureTrigger(int triggerMode, int modeOption, int triggerTime, int encoderSteps)
         {
             _protocol.SetResource(ResourceNames.Trigger, new { triggerMode, modeOption, triggerTime, encoderSteps });
         }
 
-        /// /// Retrieve trigger settings.
+        /// Retrieve trigger settings.
         public Trigger GetTrigger()
         {
             var response = _protocol.GetResource(ResourceNames.Trigger) as JToken;
@@ -665,7 +665,7 @@ namespace Lorsavo.OXApi
                 response[ResourceNames.EncoderSteps].Value<int>());
         }
 
-        /// /// Retrieve trigger limit settings.
+        /// Retrieve trigger limit settings.
         public TriggerLimits GetTriggerLimits()
         {
             var response = _protocol.GetResource(ResourceNames.TriggerLimits) as JToken;
@@ -681,7 +681,7 @@ namespace Lorsavo.OXApi
                 response[ResourceNames.MaxSteps].Value<int>());
         }
 
-        /// /// Return information about trigger settings.
+        /// Return information about trigger settings.
         public TriggerInfo GetTriggerInfo()
         {
             var response = _protocol.GetResource(ResourceNames.TriggerMeta) as JToken;
@@ -722,13 +722,13 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Resolution
-        /// /// Configure profiles per second and points per profiles.
+        /// Configure profiles per second and points per profiles.
         public void ConfigureResolution(int xResolution, int zResolution)
         {
             _protocol.SetResource(ResourceNames.Resolution, new { xResolution, zResolution });
         }
 
-        /// /// Returns currently configured profiles per second and points per profiles.
+        /// Returns currently configured profiles per second and points per profiles.
         public Resolution GetResolution()
         {
             var response = _protocol.GetResource(ResourceNames.Resolution) as JToken;
@@ -739,7 +739,7 @@ namespace Lorsavo.OXApi
             return new Resolution(response[ResourceNames.XResolution].Value<int>(), response[ResourceNames.ZResolution].Value<int>());
         }
 
-        /// /// Returns possible resolution values for points and profiles per second.
+        /// Returns possible resolution values for points and profiles per second.
         public ResolutionInfo GetResolutionInfo()
         {
             var response = _protocol.GetResource(ResourceNames.ResolutionLimits) as JToken;
@@ -752,25 +752,25 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Field Of View
-        /// /// Configure field of view.
+        /// Configure field of view.
         public void ConfigureFieldOfView(double limitLeft, double limitRight, double offset, double height)
         {
             _protocol.SetResource(ResourceNames.FieldOfView, new { limitLeft, limitRight, offset, height });
         }
 
-        /// /// Configure field of view with respect to a predefined field of view.
+        /// Configure field of view with respect to a predefined field of view.
         public void ConfigureFieldOfView(FieldOfView fieldOfView)
         {
             ConfigureFieldOfView(fieldOfView.LimitLeft, fieldOfView.LimitRight, fieldOfView.Offset, fieldOfView.Height);
         }
 
-        /// /// Configure field of view.
+        /// Configure field of view.
         public void ConfigureFieldOfViewDistance(double limitLeft, double limitRight, double near, double far)
         {
             _protocol.SetResource(ResourceNames.FieldOfViewDistance, new { limitLeft, limitRight, near, far });
         }
 
-        /// /// Return field of view distances.
+        /// Return field of view distances.
         /// The returned values are dependant on resampling period 
         public FieldOfViewDistance GetFieldOfViewDistance()
         {
@@ -784,7 +784,7 @@ namespace Lorsavo.OXApi
             return new FieldOfViewDistance(response[ResourceNames.LimitLeft].Value<double>(), response[ResourceNames.LimitRight].Value<double>(), response[ResourceNames.Near].Value<double>(), response[ResourceNames.Far].Value<double>());
         }
 
-        /// /// Return field of view (mirrored at the y axis).
+        /// Return field of view (mirrored at the y axis).
         /// The returned values are independent from resampling period 
         public FieldOfView GetFieldOfView()
         {
@@ -798,7 +798,7 @@ namespace Lorsavo.OXApi
             return new FieldOfView(response[ResourceNames.LimitLeft].Value<double>(), response[ResourceNames.LimitRight].Value<double>(), response[ResourceNames.Offset].Value<double>(), response[ResourceNames.Height].Value<double>());
         }
 
-        /// /// Return field of view limits of complete x axis (mirrored there).
+        /// Return field of view limits of complete x axis (mirrored there).
         public FieldOfViewLimits GetFieldOfViewLimits()
         {
             var response = _protocol.GetResource(ResourceNames.FieldOfViewLimits) as JToken;
@@ -813,7 +813,7 @@ namespace Lorsavo.OXApi
                 response[ResourceNames.MinWidth].Value<double>(), response[ResourceNames.MinHeight].Value<double>(), response[ResourceNames.MaxHeight].Value<double>());
         }
 
-        /// /// Get field of view information.
+        /// Get field of view information.
         public FieldOfViewInfo GetFieldOfViewInfo()
         {
             var response = _protocol.GetResource(ResourceNames.FieldOfViewMeta) as JToken;
@@ -838,9 +838,9 @@ namespace Lorsavo.OXApi
             _protocol.SetResource(ResourceNames.Resampling, new { enabled, gridValue });
         }
 
-        /// /// Get whether X-axis resampling is enabled.
-        /// /// Note settings are different from GetResamplingGridValue to maintain backward compatibility with the v2.5
-        /// /// web interface.
+        /// Get whether X-axis resampling is enabled.
+        /// Note settings are different from GetResamplingGridValue to maintain backward compatibility with the v2.5
+        /// web interface.
         public bool IsResamplingEnabled()
         {
             var response = _protocol.GetResource(ResourceNames.Resampling) as JToken;
@@ -849,7 +849,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.Enabled].Value<bool>();
         }
 
-        /// /// Get whether X-axis resampling is enabled and the grid value.
+        /// Get whether X-axis resampling is enabled and the grid value.
         public ResamplingGrid GetResamplingGridValue()
         {
             var response = _protocol.GetResource(ResourceNames.Resampling) as JToken;
@@ -860,8 +860,8 @@ namespace Lorsavo.OXApi
                 response[ResourceNames.GridValue].Value<double>());
         }
 
-        /// /// Get resampling units, precision and min / max values.
-        /// /// This information is used to interpret the settings in GetResamplingGridValue.
+        /// Get resampling units, precision and min / max values.
+        /// This information is used to interpret the settings in GetResamplingGridValue.
         public ResamplingInfo GetResamplingInfo()
         {
             var response = _protocol.GetResource(ResourceNames.ResamplingMeta) as JToken;
@@ -879,7 +879,7 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Storage Settings
-        /// /// Read all settings.
+        /// Read all settings.
         public string ReadAllSettings()
         {
             var response = _protocol.GetResource(ResourceNames.ReadAllSettings) as JToken;
@@ -888,7 +888,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.Blob].Value<string>();
         }
 
-        /// /// Write all settings.
+        /// Write all settings.
         public void WriteAllSettings(string settings)
         {
             var blockSize = GetWriteSettingsBlockLimit();
@@ -907,7 +907,7 @@ namespace Lorsavo.OXApi
             SkipUpdateMessages();
         }
 
-        /// /// Returns the number of the parameter set used for startup.
+        /// Returns the number of the parameter set used for startup.
         public int GetStartupSetup()
         {
             var response = _protocol.GetResource(ResourceNames.StartupSetup) as JToken;
@@ -916,25 +916,25 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.SetupNumber].Value<int>();
         }
 
-        /// /// Configures the parameter set which is used at startup.
+        /// Configures the parameter set which is used at startup.
         public void ConfigureStartupSetup(int storageNumber)
         {
             _protocol.SetResource(ResourceNames.StartupSetup, new { storage = storageNumber });
         }
 
-        /// /// Loads the selected parameter set.
+        /// Loads the selected parameter set.
         public void LoadParameterSetup(int storageNumber)
         {
             _protocol.SetResource(ResourceNames.ActiveSetup, new { active = storageNumber });
             SkipUpdateMessages();
         }
 
-        /// /// Stores current parameter set to selected location.
+        /// Stores current parameter set to selected location.
         public void StoreParameterSetup(int storageNumber)
         {
             _protocol.SetResource(ResourceNames.StoreSetup, new { storage = storageNumber });
         }
-        /// /// Resets the selected parameter set to factory state.
+        /// Resets the selected parameter set to factory state.
         public void ResetSettings(int storageNumber)
         {
             _protocol.SetResource(ResourceNames.SettingsReset, new { storage = storageNumber });
@@ -942,14 +942,14 @@ namespace Lorsavo.OXApi
         }
 
         
-        /// /// Resets all settings to factory state.
+        /// Resets all settings to factory state.
         public void ResetAllSettings()
         {
             _protocol.SetResource(ResourceNames.AllSettingsReset, null);
             SkipUpdateMessages();
         }
 
-        /// /// Allows to receive the parameter set of the selected storage location.
+        /// Allows to receive the parameter set of the selected storage location.
         public string GetParameterSetup(int storageNumber)
         {
             var response = _protocol.GetResource(ResourceNames.ParameterSetup, new { storage = storageNumber }) as JToken;
@@ -958,7 +958,7 @@ namespace Lorsavo.OXApi
             return JsonConvert.SerializeObject(response);
         }
 
-        /// /// Returns the amount of parameter storages.
+        /// Returns the amount of parameter storages.
         public int GetNumberOfSetups()
         {
             var response = _protocol.GetResource(ResourceNames.ParameterSetupMeta) as JToken;
@@ -967,7 +967,7 @@ namespace Lorsavo.OXApi
             return response[ResourceNames.NumberOfStorages].Value<int>();
         }
 
-        /// /// Retrieves information about storage locations.
+        /// Retrieves information about storage locations.
         public ActiveSetup GetActiveSetup()
         {
             var response = _protocol.GetResource(ResourceNames.ActiveSetup) as JToken;
@@ -980,7 +980,7 @@ namespace Lorsavo.OXApi
         #endregion
 
         #region Measurement
-        /// /// Retrieves measurement results.
+        /// Retrieves measurement results.
         public MeasurementValue GetMeasurement()
         {
             var response = _protocol.GetResource(ResourceNames.MeasurementValues) as JToken;
@@ -1011,7 +1011,7 @@ namespace Lorsavo.OXApi
             return new MeasurementValue(qualityId, configmode, alarm, digitalOuts, timestamp, encoderValue, measurementRate, values.ToArray());
         }
 
-        /// /// Returns information for interpreting the measurement value response
+        /// Returns information for interpreting the measurement value response
         public MeasurementInfo GetMeasurementInfo()
         {
             var response = _protocol.GetResource(ResourceNames.MeasurementMeta) as JToken;
@@ -1035,7 +1035,7 @@ namespace Lorsavo.OXApi
                 response["measratePrec"].Value<int>());
         }
 
-        /// /// Return information about the measurement values.
+        /// Return information about the measurement values.
         public MeasurementValuesInfo GetMeasurementValuesInfo()
         {
             var meta = _protocol.GetResource(ResourceNames.MeasurementValuesMeta) as JToken;
@@ -1060,7 +1060,7 @@ namespace Lorsavo.OXApi
             return new MeasurementValuesInfo(measurementTypes.ToArray());
         }
 
-        /// /// Retrieve a profile via rest api.
+        /// Retrieve a profile via rest api.
         public Profile GetProfile()
         {
             var response = _protocol.GetResource(ResourceNames.Profile) as JToken;
@@ -1088,7 +1088,7 @@ namespace Lorsavo.OXApi
             return new Profile(qualityId, timestamp, precision, xStart, length, xValues, zValues);
         }
 
-        /// /// Return information about the profiles.
+        /// Return information about the profiles.
         public ProfileInfo GetProfileInfo()
         {
             var response = _protocol.GetResource(ResourceNames.ProfileMeta) as JToken;
@@ -1098,7 +1098,7 @@ namespace Lorsavo.OXApi
             return new ProfileInfo(response[ResourceNames.MaxLength].Value<int>(), response[ResourceNames.XUnit].Value<string>(), response[ResourceNames.ZUnit].Value<string>());
         }
 
-        /// /// Retrieve an intensity profile via rest api.
+        /// Retrieve an intensity profile via rest api.
         public IntensityProfile GetIntensityProfile()
         {
             var response = _protocol.GetResource(ResourceNames.AugmentedProfile) as JToken;
@@ -1132,7 +1132,7 @@ namespace Lorsavo.OXApi
 
         #region Image
 
-        /// /// Return the last CCD images.
+        /// Return the last CCD images.
         public Types.Image GetImage()
         {
             var response = _protocol.GetResource(ResourceNames.Image) as JToken;
@@ -1154,7 +1154,7 @@ namespace Lorsavo.OXApi
             return new Types.Image(roiHeight, roiWidth, rowOffset, columnOffset, rowBinning, columnBinning, base64Pixels);
         }
 
-        /// /// Return information about the images.
+        /// Return information about the images.
         public ImageInfo GetImageInfo()
         {
             var response = _protocol.GetResource(ResourceNames.ImageMeta) as JToken;
